@@ -18,6 +18,8 @@ namespace System.Workflow.Activities.Rules.Design
         {
             this.ruleSet = ruleSet.Copy ();
             Text = "Rule Set Editor - " + activityType.Name;
+            Width = 600;
+            Height = 400;
 
             rulesListView = new ListView { Dock = DockStyle.Top, View = View.List, MultiSelect = false, HideSelection = false };
             foreach (Rule rule in this.ruleSet.Rules) {
