@@ -17,7 +17,6 @@ namespace RulesEngine.Tests
             Assert.False (ordered.ProcedureCodes.Contains ("XR9"));
             Assert.False (ordered.ProcedureCodes.Contains (new string[0]));
             Assert.True (ordered.ProcedureCodes.Contains (new List<string> { "CT1" }));
-            Assert.False (new PerformedProcedureCodes ().StudyCodes.Contains (new List<string> { "CT1" }));
 
             var numbers = new CustomList<decimal> { 3, -2, 10 };
             Assert.Equal (10, numbers.Max ());

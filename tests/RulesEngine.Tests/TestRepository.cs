@@ -5,6 +5,10 @@ using System.Workflow.Activities.Rules;
 using Rule = System.Workflow.Activities.Rules.Rule;
 using Qualerex.RulesEngine;
 using RulesEngineCommon;
+using Xunit;
+
+// The disposal count of TestDefinition is shared by every test that runs rule sets.
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
 
 namespace RulesEngine.Tests
 {
