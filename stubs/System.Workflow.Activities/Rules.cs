@@ -131,29 +131,33 @@ namespace System.Workflow.Activities.Rules
     public class RuleValidation
     {
         private readonly Type thisType;
+        private readonly List<Type> extensionTypes;
 
+        /// <summary>
+        /// Finds once the static classes with extension methods in the type's assembly and the
+        /// assemblies it references (the framework's own left out), for rule text to call.
+        /// </summary>
         public RuleValidation (Type thisType, ITypeProvider typeProvider)
         {
             this.thisType = thisType;
             Errors = new List<ValidationError> ();
+            IEnumerable<Assembly> assemblies = thisType.Assembly.GetReferencedAssemblies ().Select (Assembly.Load)
+                .Where (assembly => !assembly.GlobalAssemblyCache && assembly != typeof (object).Assembly).Concat (new[] { thisType.Assembly });
+            extensionTypes = assemblies.SelectMany (assembly => assembly.GetExportedTypes ())
+                .Where (type => type.IsAbstract && type.IsSealed && type.IsDefined (typeof (ExtensionAttribute), false)).ToList ();
         }
 
         public List<ValidationError> Errors { get; private set; }
 
         /// <summary>
         /// An interpreter where this is the given instance, typed as the validation's type, and
-        /// where the extension methods of that type's assembly and the assemblies it references
-        /// (the framework's own left out) can be called.
+        /// where the extension methods found for it can be called.
         /// </summary>
         internal Interpreter CreateInterpreter (object thisObject)
         {
             Interpreter interpreter = new Interpreter ().SetVariable ("this", thisObject, thisType);
-            IEnumerable<Assembly> assemblies = thisType.Assembly.GetReferencedAssemblies ().Select (Assembly.Load)
-                .Where (assembly => !assembly.GlobalAssemblyCache && assembly != typeof (object).Assembly).Concat (new[] { thisType.Assembly });
-            foreach (Type type in assemblies.SelectMany (assembly => assembly.GetExportedTypes ())) {
-                if (type.IsAbstract && type.IsSealed && type.IsDefined (typeof (ExtensionAttribute), false)) {
-                    interpreter.Reference (type);
-                }
+            foreach (Type type in extensionTypes) {
+                interpreter.Reference (type);
             }
             return interpreter;
         }
