@@ -249,7 +249,7 @@ namespace Qualerex.RulesEngine
             }
 
             // Get the Conditions box of the dialog
-            RuleSetDialog rsd = new RuleSetDialog (repositoryDefinition, null, rules);
+            using RuleSetDialog rsd = new RuleSetDialog (repositoryDefinition, null, rules);
             // These private field names belong to RuleSetDialog; if a field is absent, fi is null
             // and the GetValue call throws.
             FieldInfo fi = rsd.GetType ().GetField ("conditionTextBox", BindingFlags.NonPublic | BindingFlags.Instance);
